@@ -14,7 +14,7 @@ namespace Bacterio
 		public static StageData WriteStage(StageData stageData, string ID)
 		{
 			XmlDocument xmldocument = new XmlDocument();
-			xmldocument.Load("Content\\UserStageDataXML.xml");
+			xmldocument.Load("Content/UserStageDataXML.xml");
 			//root
 			XmlElement forroot = xmldocument.DocumentElement;
 			XmlNodeList documentnodes = forroot.SelectNodes("/stageData/stage");
@@ -91,14 +91,14 @@ namespace Bacterio
 			XmlElement stageNameData = xmldocument.CreateElement("stageName");
 			stageNameData.InnerText = stageData.gameSetting.stageName;
 			stageElement.AppendChild(stageNameData);
-			xmldocument.Save("Content\\UserStageDataXML.xml");
+			xmldocument.Save("Content/UserStageDataXML.xml");
 			return stageData;
 		}
 
 		public static void Renew(string ID)
 		{
 			XmlDocument xmldocument = new XmlDocument();
-			xmldocument.Load("Content\\UserStageDataXML.xml");
+			xmldocument.Load("Content/UserStageDataXML.xml");
 			//root
 			XmlElement forroot = xmldocument.DocumentElement;
 		   
@@ -116,7 +116,7 @@ namespace Bacterio
 				 forroot.RemoveChild(docNode);
 		
 						}
-			 xmldocument.Save("Content\\UserStageDataXML.xml");
+			 xmldocument.Save("Content/UserStageDataXML.xml");
 		}		
 	}
 }

@@ -433,7 +433,7 @@ namespace Bacterio
             if (rotY == 0)
             {
                 check = stData.CheckClimbDown(new Vector3(bacterioCells[0].position.X + 1, bacterioCells[0].position.Y, bacterioCells[0].position.Z));
-                if (check == ClimbOrDown.up)
+                if (check == ClimbOrDown.climb)
                 {
                     newPos = new Vector3(0, 1, 0);
                     upFlag = true;
@@ -448,7 +448,7 @@ namespace Bacterio
             else if (rotY == 3)
             {
                 check = stData.CheckClimbDown(new Vector3(bacterioCells[0].position.X, bacterioCells[0].position.Y, bacterioCells[0].position.Z + 1));
-                if (check == ClimbOrDown.up)
+                if (check == ClimbOrDown.climb)
                 {
                     newPos = new Vector3(0, 1, 0);
                     upFlag = true;
@@ -463,7 +463,7 @@ namespace Bacterio
             else if (rotY == 2)
             {
                 check = stData.CheckClimbDown(new Vector3(bacterioCells[0].position.X - 1, bacterioCells[0].position.Y, bacterioCells[0].position.Z));
-                if (check == ClimbOrDown.up)
+                if (check == ClimbOrDown.climb)
                 {
                     newPos = new Vector3(0, 1, 0);
                     upFlag = true;
@@ -477,7 +477,7 @@ namespace Bacterio
             else if (rotY == 1)
             {
                 check = stData.CheckClimbDown(new Vector3(bacterioCells[0].position.X, bacterioCells[0].position.Y, bacterioCells[0].position.Z - 1));
-                if (check == ClimbOrDown.up)
+                if (check == ClimbOrDown.climb)
                 {
                     newPos = new Vector3(0, 1, 0);
                     upFlag = true;

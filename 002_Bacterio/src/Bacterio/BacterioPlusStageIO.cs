@@ -160,7 +160,7 @@ namespace Bacterio{
 	public class StageFlowIO{
 		public bool deviceFailFlag;
 		private StorageDevice storageDevice;
-		private string stageRecordPath = "content/StageSettingPlus.xml";
+		private string stageRecordPath = "Content/StageSettingPlus.xml";
 		private string playerRecordPath = "content/PlayerRecord.xml";
 		public List<Difficult> difficultList = new List<Difficult>();
 		private PlayerRecordData playerRecordData = new PlayerRecordData();

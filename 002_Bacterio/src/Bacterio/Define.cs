@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using GardeTor;
 
 namespace Bacterio{
-	public enum GameMode{mode1, mode3, endless}
+	public enum GameMode{mode1, mode3, endless, modeTutorial}
 	public enum StageState{
 		initialize, initializeStartScreen, 
 		explain, 
@@ -33,6 +33,7 @@ namespace Bacterio{
 	public enum StageCategorySelect{ defaultStage, UserStage, NetStage }
 	public enum StageModeSelect{normal, challenge}
 	public enum DifficultSelect{ Easy, Normal, Hard, Lunatic }
+	public enum Bgm{title, deadEnd, ending, tutorial, stage01, stage02, stage03, stage04}
 
 	public enum StageSelect{ basic, step, mini, stairs, stairs2, tower, tower2, tower3, user }
 }

@@ -92,11 +92,11 @@ namespace Bacterio
             listBoxTitle = new ListBox(graphics, content, 10, centerPosition,spFontHGKyo);
             if (!Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode)
             {
-                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Quit" });
+                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Edit", "Quit" });
             }
             else
             {
-                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Get Full Game", "Quit" });
+                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Edit", "Get Full Game", "Quit" });
             }
             listBoxMode = new ListBox(graphics, content, 10, centerPosition,spFontHGKyo);
             listBoxMode.InitialSet(new List<string> { "Mode 1", "Mode 3","Endless" });
@@ -149,13 +149,13 @@ namespace Bacterio
 
         void CheckTitleMenu()
         {
-            if (Guide.IsTrialMode==false&&listBoxTitle.GetLength() == 6)
+            if (Guide.IsTrialMode==false&&listBoxTitle.GetLength() == 7)
             {
-                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Quit" });
+                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Edit", "Quit" });
             }
-            else if (Guide.IsTrialMode == true && listBoxTitle.GetLength() == 5)
+            else if (Guide.IsTrialMode == true && listBoxTitle.GetLength() == 6)
             {
-                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Get Full Game", "Quit" });
+                listBoxTitle.InitialSet(new List<string> { "Start Game", "Tutorial", "Score Board", "Option", "Edit", "Get Full Game", "Quit" });
             }
         }
 
@@ -323,7 +323,7 @@ namespace Bacterio
                     }
                     else if(listBoxTitle.GetSelectName() == "Edit")
                     {
-                        stageNameBox.InitialSet(stageReader.ReadStageName("Content\\UserStageDataXML.xml"));
+                        stageNameBox.InitialSet(stageReader.ReadStageName("Content/UserStageDataXML.xml"));
                         gameSelect = GameSelect.editSelect;
                     }
                     else if (listBoxTitle.GetSelectName() == "Score Board")

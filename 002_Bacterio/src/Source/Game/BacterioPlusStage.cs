@@ -122,18 +122,18 @@ namespace Bacterio
             //ステージ読み込み
             if (gameSetting.stageCategory == 0)
             {
-                stageReader = new StageReader(@"Content\StageDataXML.xml", gameSetting.stageName);
-                stageData = stageReader.ReadStage(@"Content\StageDataXML.xml", gameSetting.stageName);
+                stageReader = new StageReader("Content/StageDataXML.xml", gameSetting.stageName);
+                stageData = stageReader.ReadStage("Content/StageDataXML.xml", gameSetting.stageName);
             }
             else if (gameSetting.stageCategory == 1)
             {
-                stageReader = new StageReader(@"Content\UserStageDataXML.xml", gameSetting.stageName);
-                stageData = stageReader.ReadStage(@"Content\UserStageDataXML.xml", gameSetting.stageName);
+                stageReader = new StageReader("Content/UserStageDataXML.xml", gameSetting.stageName);
+                stageData = stageReader.ReadStage("Content/UserStageDataXML.xml", gameSetting.stageName);
             }
             else if (gameSetting.stageCategory == 2)
             {
-                stageReader = new StageReader(@"Content\NetStageDataXML.xml", gameSetting.stageName);
-                stageData = stageReader.ReadStage(@"Content\NetStageDataXML.xml", gameSetting.stageName);
+                stageReader = new StageReader("Content/NetStageDataXML.xml", gameSetting.stageName);
+                stageData = stageReader.ReadStage("Content/NetStageDataXML.xml", gameSetting.stageName);
             }
 
             //ステージデータのゲーム設定で上書き
@@ -355,7 +355,7 @@ namespace Bacterio
 
             stageData.SortByHeight();
             #region StartNewGame
-            if (stageState == StageState.startNewGame)
+            if (stageState == StageState.initialize)
             {
                 StartNewGame();
                 if (!simpleMode)
@@ -1070,7 +1070,7 @@ namespace Bacterio
 
         private bool ClearCheck()
         {
-            if (bacterioPlusCellCtrl.cellState == BacterioPlusCellCtrl.CellState.normal)
+            if (bacterioPlusCellCtrl.cellState == CellState.stay)
             {
 
                 return stageData.CheckClear(bacterioPlusCellCtrl.bacterioCells[0].position);

@@ -1,4 +1,3 @@
-using GardeTor.CSharp;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -203,8 +203,8 @@ namespace Bacterio
             spFont = content.Load<SpriteFont>("Arial");
             spFontLarge = content.Load<SpriteFont>("ArialLarge");
             camera = new Camera(graphics, viewPosition.Back, 15);
-            stageReader = new StageReader(@"Content\UserStageDataXML.xml", editID);
-            stageData = stageReader.ReadStage(@"Content\UserStageDataXML.xml", editID);
+            stageReader = new StageReader("Content/UserStageDataXML.xml", editID);
+            stageData = stageReader.ReadStage("Content/UserStageDataXML.xml", editID);
             gameSetting.initialBoxes = stageData.gameSetting.initialBoxes;
             gameSetting.maxFallHeight = stageData.gameSetting.maxFallHeight;
             gameSetting.startFallHeight = stageData.gameSetting.startFallHeight;

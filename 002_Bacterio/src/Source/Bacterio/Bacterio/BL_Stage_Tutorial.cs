@@ -8,7 +8,7 @@ namespace Bacterio
 {
     public class BacterioPlusStageTutorial : BacterioPlusStage
     {
-        string tutorialStageXMLPath = "Content\\TutorialStageData.xml";
+        string tutorialStageXMLPath = "Content/TutorialStageData.xml";
         TutorialStage tutorialStageNow;
         StageState tutorialStageState;
         Texture2D[] images = new Texture2D[10];
