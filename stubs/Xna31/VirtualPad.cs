@@ -25,13 +25,6 @@ namespace Xna31
 		};
 		static IntPtr pad;
 
-		// bind to the SDL library MonoGame loaded
-		static VirtualPad()
-		{
-			IntPtr lib = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
-			NativeLibrary.SetDllImportResolver(typeof(VirtualPad).Assembly, (name, asm, path) => name == Sdl ? lib : IntPtr.Zero);
-		}
-
 		public static void Attach()
 		{
 			SDL_SetHint("SDL_JOYSTICK_ALLOW_BACKGROUND_EVENTS", "1");
