@@ -29,7 +29,7 @@ namespace Tests
 
 		public GameSelectorFlow Flow => (GameSelectorFlow)typeof(Game1).GetField("gameSelectorFlow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
 
-		public string Container => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "SavedGames", "Bacterio");
+		public string Container => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), "SavedGames", "Bacterio");
 
 		public void Step(int frames = 1)
 		{
@@ -46,6 +46,34 @@ namespace Tests
 			Step();
 			VirtualPad.Set(button, false);
 			Step();
+		}
+
+		GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
+
+		// a flow of its own for a test, started as Game1.LoadContent starts it; Run steps it a frame at a time
+		public GameSelectorFlow NewFlow()
+		{
+			GameSelectorFlow flow = new GameSelectorFlow(Game.GraphicsDevice, Game.Content, Game.Services);
+			flow.game = Game;
+			return flow;
+		}
+
+		public void Run(GameSelectorFlow flow, int frames = 1)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				gameTime = new GameTime(gameTime.TotalGameTime + TimeSpan.FromSeconds(1.0 / 60), TimeSpan.FromSeconds(1.0 / 60));
+				flow.Update(gameTime);
+				flow.Draw();
+			}
+		}
+
+		public void Click(GameSelectorFlow flow, Buttons button)
+		{
+			VirtualPad.Set(button, true);
+			Run(flow);
+			VirtualPad.Set(button, false);
+			Run(flow);
 		}
 
 		public void Dispose()

@@ -18,7 +18,7 @@ namespace Microsoft.Xna.Framework.Storage
 
 		public StorageContainer(string titleName)
 		{
-			Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "SavedGames", titleName);
+			Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), "SavedGames", titleName);
 			Directory.CreateDirectory(Path);
 		}
 

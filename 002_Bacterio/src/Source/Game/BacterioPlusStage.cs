@@ -1397,16 +1397,16 @@ namespace Bacterio
             for (int i = 0; i < stageData.collapseBlocks.Count; i++)
             {
                 if(
-                    stageData.stageBlocks[i].classify == Blocks.feed
-                    || stageData.stageBlocks[i].classify == Blocks.eatableStage 
-                    || stageData.stageBlocks[i].classify == Blocks.eatableStageFallDisable)
+                    stageData.collapseBlocks[i].classify == Blocks.feed
+                    || stageData.collapseBlocks[i].classify == Blocks.eatableStage 
+                    || stageData.collapseBlocks[i].classify == Blocks.eatableStageFallDisable)
                 {
                     RenderBasicAlpha(modelStageBoxFeed, stageData.collapseBlocks[i].position, 
                         stageData.collapseBlocks[i].rotateSpeed,
                         1 - (float)gameSetting.regularCollapseCount / gameSetting.regularCollapseCountMax,
                         camera.view, camera.projection);
                 }
-                else if (stageData.stageBlocks[i].classify == Blocks.stage || stageData.stageBlocks[i].classify == Blocks.stageFallDisable || stageData.stageBlocks[i].classify == Blocks.hiddenGoal)
+                else if (stageData.collapseBlocks[i].classify == Blocks.stage || stageData.collapseBlocks[i].classify == Blocks.stageFallDisable || stageData.collapseBlocks[i].classify == Blocks.hiddenGoal)
                 {
                     RenderBasicAlpha(modelStageBoxFeed, stageData.collapseBlocks[i].position,
                         stageData.collapseBlocks[i].rotateSpeed,
