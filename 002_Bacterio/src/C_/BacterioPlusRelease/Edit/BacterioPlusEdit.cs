@@ -447,7 +447,7 @@ namespace Bacterio
                     i = stageData.GetSpecialBlock(selectorPosition);
                     if(i != -1)
                     {
-                        if(stageData.specialBlocks[i].classify == Blocks.special)
+                        if(stageData.specialBlocks[i].classify == Blocks.start)
                         {
                             setStartPositionFlag = false;
                             stageData.startPosition = Vector3.Zero;
