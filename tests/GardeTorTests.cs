@@ -2,9 +2,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using GardeTor;
+using GardeTor.AudioCtrl;
 using GardeTor.CameraCtrl;
 using GardeTor.ModelCtrl;
+using GardeTor.TextFX;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
@@ -184,6 +187,55 @@ namespace Tests
 			client.Update(new GameTime());
 			Assert.Null(sessionField.GetValue(client));
 			Assert.Equal("No Network Session.", client.JoinSession());
+		}
+
+		[Fact]
+		public void Audio3DCtrlPlaysOneMusicCueAtATimeFromTheProjectItIsGiven()
+		{
+			Audio3DCtrl audio = new Audio3DCtrl("Content\\BacterioPlusSound.xgs");
+			audio.SetMusicList(new[] { "bgm_title", "bgm_stage01" });
+			FieldInfo musicField = typeof(Audio3DCtrl).GetField("musicCue", BindingFlags.NonPublic | BindingFlags.Instance);
+			audio.MusicPlay(0);
+			Cue title = (Cue)musicField.GetValue(audio);
+			audio.MusicPlay(1);
+			audio.Update();
+			Assert.False(title.IsPlaying);
+			Assert.Equal("bgm_stage01", ((Cue)musicField.GetValue(audio)).Name);
+			Assert.True(((Cue)musicField.GetValue(audio)).IsPlaying);
+			audio.SoundPlay("se_menuOK");
+			audio.SoundPlay("se_fall_J15", Vector3.One, Vector3.Up, Vector3.Forward, Vector3.Zero);
+			audio.Update(Vector3.Zero, Vector3.Up, new Vector3(0, -1, -2));
+			Assert.Throws<System.ArgumentException>(() => audio.SoundPlay("no_such_cue"));
+		}
+
+		[Fact]
+		public void TypeWriterTypesALineFromItsStartFrameAndClearsItAfterItsStay()
+		{
+			GraphicsDevice device = fixture.Game.GraphicsDevice;
+			TypeWriterFXCtrl typeWriter = new TypeWriterFXCtrl(device, fixture.Game.Content, "HGKyoukasyo", "Content\\BacterioPlusSound.xgs", "se_type1", "se_type2", "se_type3", 0.5f);
+			typeWriter.Initialize();
+			typeWriter.MakeText("Case : E00000", "", "_", Color.White, 50, 5, 100, new Vector2(640, 360), true, true);
+			RenderTarget2D target = new RenderTarget2D(device, 1280, 720);
+			Color[] pixels = new Color[1280 * 720];
+			int Lit(int frames)
+			{
+				for (int i = 0; i < frames; i++)
+				{
+					typeWriter.Update();
+				}
+				device.SetRenderTarget(target);
+				device.Clear(Color.Black);
+				typeWriter.Draw();
+				device.SetRenderTarget(null);
+				target.GetData(pixels);
+				return pixels.Count(p => p.R > 128);
+			}
+			Assert.Equal(0, Lit(3));
+			int half = Lit(27);
+			int whole = Lit(40);
+			Assert.InRange(half, 1, whole - 1);
+			Assert.Equal(whole, Lit(60));
+			Assert.Equal(0, Lit(40));
 		}
 	}
 }
