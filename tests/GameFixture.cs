@@ -27,6 +27,19 @@ namespace Tests
 			Game.RunOneFrame();
 		}
 
+		// a field of the game's that nothing public shows, searched up the class chain
+		public static T Field<T>(object o, string name)
+		{
+			for (Type t = o.GetType(); ; t = t.BaseType)
+			{
+				FieldInfo field = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+				if (field != null)
+				{
+					return (T)field.GetValue(o);
+				}
+			}
+		}
+
 		public GameSelectorFlow Flow => (GameSelectorFlow)typeof(Game1).GetField("gameSelectorFlow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
 
 		public string Container => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), "SavedGames", "Bacterio");

@@ -194,14 +194,13 @@ namespace Tests
 		{
 			Audio3DCtrl audio = new Audio3DCtrl("Content\\BacterioPlusSound.xgs");
 			audio.SetMusicList(new[] { "bgm_title", "bgm_stage01" });
-			FieldInfo musicField = typeof(Audio3DCtrl).GetField("musicCue", BindingFlags.NonPublic | BindingFlags.Instance);
 			audio.MusicPlay(0);
-			Cue title = (Cue)musicField.GetValue(audio);
+			Cue title = GameFixture.Field<Cue>(audio, "musicCue");
 			audio.MusicPlay(1);
 			audio.Update();
 			Assert.False(title.IsPlaying);
-			Assert.Equal("bgm_stage01", ((Cue)musicField.GetValue(audio)).Name);
-			Assert.True(((Cue)musicField.GetValue(audio)).IsPlaying);
+			Assert.Equal("bgm_stage01", GameFixture.Field<Cue>(audio, "musicCue").Name);
+			Assert.True(GameFixture.Field<Cue>(audio, "musicCue").IsPlaying);
 			audio.SoundPlay("se_menuOK");
 			audio.SoundPlay("se_fall_J15", Vector3.One, Vector3.Up, Vector3.Forward, Vector3.Zero);
 			audio.Update(Vector3.Zero, Vector3.Up, new Vector3(0, -1, -2));

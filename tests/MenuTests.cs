@@ -21,11 +21,6 @@ namespace Tests
 		string Records => Path.Combine(fixture.Container, "playerRecordData2.xml");
 		string Settings => Path.Combine(fixture.Container, "playerGameSetting4.xml");
 
-		static T Private<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
 		static T Read<T>(string path)
 		{
 			using (FileStream stream = File.OpenRead(path))
@@ -112,8 +107,8 @@ namespace Tests
 
 		static float Volume(GameSelectorFlow flow, string category)
 		{
-			AudioCategory c = Private<AudioEngine>(Private<object>(flow, "audioCtrl"), "audioEngine").GetCategory(category);
-			return Private<float[]>(c, "_volume")[0];
+			AudioCategory c = GameFixture.Field<AudioEngine>(GameFixture.Field<object>(flow, "audioCtrl"), "audioEngine").GetCategory(category);
+			return GameFixture.Field<float[]>(c, "_volume")[0];
 		}
 
 		[Fact]
@@ -166,7 +161,7 @@ namespace Tests
 				GameSelectorFlow flow = Title();
 				Pick(flow, 2);
 				Assert.Equal(GameSelect.scoreBoard, flow.gameSelect);
-				ListBox board = Private<ListBox>(flow, "listBoxScoreBoard");
+				ListBox board = GameFixture.Field<ListBox>(flow, "listBoxScoreBoard");
 				Assert.Equal(17, board.GetLength());
 				Assert.StartsWith("   1   E00012     160", board.GetSelectName());
 				fixture.Click(flow, Buttons.DPadRight);
@@ -247,11 +242,11 @@ namespace Tests
 			// nobody signed in: the picture shows on the title for 3 s
 			Pick(trial, 5);
 			Assert.Equal(GameSelect.title, trial.gameSelect);
-			Assert.True(Private<bool>(trial, "purchaseError"));
+			Assert.True(GameFixture.Field<bool>(trial, "purchaseError"));
 			fixture.Run(trial, 170);
-			Assert.True(Private<bool>(trial, "purchaseError"));
+			Assert.True(GameFixture.Field<bool>(trial, "purchaseError"));
 			fixture.Run(trial, 20);
-			Assert.False(Private<bool>(trial, "purchaseError"));
+			Assert.False(GameFixture.Field<bool>(trial, "purchaseError"));
 		}
 
 		[Fact]

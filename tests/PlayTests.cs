@@ -53,22 +53,17 @@ namespace Tests
 			}
 		}
 
-		static object Field(object o, string name)
-		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-		}
-
-		BacterioPlusCellCtrl Cells => (BacterioPlusCellCtrl)Field(stage, "bacterioPlusCellCtrl");
-		StageData Data => (StageData)Field(stage, "stageData");
-		List<BacterioPlusFallBox> FallBoxes => (List<BacterioPlusFallBox>)Field(stage, "fallBoxes");
+		BacterioPlusCellCtrl Cells => GameFixture.Field<BacterioPlusCellCtrl>(stage, "bacterioPlusCellCtrl");
+		StageData Data => GameFixture.Field<StageData>(stage, "stageData");
+		List<BacterioPlusFallBox> FallBoxes => GameFixture.Field<List<BacterioPlusFallBox>>(stage, "fallBoxes");
 		Vector3 Head => Cells.bacterioCells[0].position;
-		List<string> Records => ((StageFlowIO)Field(flow, "stageFlowIO")).GetScore();
+		List<string> Records => GameFixture.Field<StageFlowIO>(flow, "stageFlowIO").GetScore();
 
 		// one frame; a stage the flow has just built gets the test's seed before its first update: the same boxes each run
 		void Frame()
 		{
 			fixture.Run(flow);
-			BacterioPlusStage now = (BacterioPlusStage)Field(flow, "bacterioStage");
+			BacterioPlusStage now = GameFixture.Field<BacterioPlusStage>(flow, "bacterioStage");
 			if (now != stage && now != null)
 			{
 				stage = now;
@@ -137,11 +132,11 @@ namespace Tests
 			Click(Buttons.DPadDown);
 			Click(Buttons.A);
 			Assert.Equal(GameSelect.selectDifficult, flow.gameSelect);
-			Assert.Equal(GameMode.endless, ((GameSetting)Field(flow, "gameSetting")).gameMode);
+			Assert.Equal(GameMode.endless, GameFixture.Field<GameSetting>(flow, "gameSetting").gameMode);
 			Click(Buttons.A);
 			Assert.Equal(GameSelect.selectStage, flow.gameSelect);
 			// nothing cleared yet: the second stage is locked
-			ListBoxGrid grid = (ListBoxGrid)Field(flow, "listBoxStage");
+			ListBoxGrid grid = GameFixture.Field<ListBoxGrid>(flow, "listBoxStage");
 			Click(Buttons.DPadRight);
 			Assert.Equal("????", grid.GetSelectName());
 			Click(Buttons.A);
@@ -201,7 +196,7 @@ namespace Tests
 			Assert.Equal(Data.startPosition, Head);
 			RunUntil(() => stage.stageState == StageState.play, 200);
 			// the right stick turns the camera
-			Camera camera = (Camera)Field(stage, "camera");
+			Camera camera = GameFixture.Field<Camera>(stage, "camera");
 			VirtualPad.SetSticks(Vector2.Zero, new Vector2(1, 0));
 			fixture.Run(flow, 10);
 			VirtualPad.SetSticks(Vector2.Zero, Vector2.Zero);
@@ -271,31 +266,31 @@ namespace Tests
 		{
 			StartPlay(0, 1);
 			Click(Buttons.Start);
-			Assert.True((bool)Field(stage, "poseFlag"));
+			Assert.True(GameFixture.Field<bool>(stage, "poseFlag"));
 			Vector3 head = Head;
 			Click(PlusX);
 			fixture.Run(flow, 10);
 			Assert.Equal(head, Head);
 			// Resume
 			Click(Buttons.A);
-			Assert.False((bool)Field(stage, "poseFlag"));
+			Assert.False(GameFixture.Field<bool>(stage, "poseFlag"));
 			Move(PlusX);
 			Assert.NotEqual(head, Head);
 			// Option: the climb button turned off, left with B; Start leaves the option and the pause at once
 			Click(Buttons.Start);
 			Click(Buttons.DPadDown);
 			Click(Buttons.A);
-			Assert.True((bool)Field(stage, "optionFlag"));
+			Assert.True(GameFixture.Field<bool>(stage, "optionFlag"));
 			Click(Buttons.DPadDown);
 			Click(Buttons.DPadRight);
 			Click(Buttons.B);
-			Assert.False((bool)Field(stage, "optionFlag"));
-			Assert.True((bool)Field(stage, "poseFlag"));
-			Assert.False(((GameSetting)Field(flow, "gameSetting")).useClimbDownButton);
+			Assert.False(GameFixture.Field<bool>(stage, "optionFlag"));
+			Assert.True(GameFixture.Field<bool>(stage, "poseFlag"));
+			Assert.False(GameFixture.Field<GameSetting>(flow, "gameSetting").useClimbDownButton);
 			Click(Buttons.A);
 			Click(Buttons.Start);
-			Assert.False((bool)Field(stage, "optionFlag"));
-			Assert.False((bool)Field(stage, "poseFlag"));
+			Assert.False(GameFixture.Field<bool>(stage, "optionFlag"));
+			Assert.False(GameFixture.Field<bool>(stage, "poseFlag"));
 			// Back to Title
 			Click(Buttons.Start);
 			Click(Buttons.DPadDown);

@@ -16,18 +16,6 @@ namespace Tests
 		readonly GameFixture fixture;
 		public TutorialEditTests(GameFixture f) { fixture = f; }
 
-		static T Field<T>(object obj, string name)
-		{
-			for (Type t = obj.GetType(); ; t = t.BaseType)
-			{
-				FieldInfo field = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-				if (field != null)
-				{
-					return (T)field.GetValue(obj);
-				}
-			}
-		}
-
 		GameSelectorFlow Title()
 		{
 			GameSelectorFlow flow = fixture.NewFlow();
@@ -49,9 +37,9 @@ namespace Tests
 
 		void Cleared(GameSelectorFlow flow, TutorialStage step)
 		{
-			object tutorial = Field<object>(flow, "bacterioStageTutorial");
-			Assert.Equal(step, Field<TutorialStage>(tutorial, "tutorialStageNow"));
-			Assert.Equal(StageState.levelClear, Field<StageState>(tutorial, "tutorialStageState"));
+			object tutorial = GameFixture.Field<object>(flow, "bacterioStageTutorial");
+			Assert.Equal(step, GameFixture.Field<TutorialStage>(tutorial, "tutorialStageNow"));
+			Assert.Equal(StageState.levelClear, GameFixture.Field<StageState>(tutorial, "tutorialStageState"));
 		}
 
 		// Title > Edit > the first user stage (User1); the editor's camera looks along +z: D-pad left is +x, up is +z
@@ -162,7 +150,7 @@ namespace Tests
 
 				Press(flow, Buttons.A, 2);
 				Assert.Equal(GameSelect.edit, flow.gameSelect);
-				StageData stage = Field<StageData>(Field<object>(flow, "bacterioStageEdit"), "stageData");
+				StageData stage = GameFixture.Field<StageData>(GameFixture.Field<object>(flow, "bacterioStageEdit"), "stageData");
 				Assert.Equal(Blocks.goal, BlockAt(stage, 1, 1, 0).classify);
 				Assert.Equal(4, stage.gameSetting.initialBoxes);
 				Assert.Equal(7, stage.gameSetting.maxFallHeight);
