@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Xna.Framework.Graphics
 {
 	public enum DeviceType { Hardware }
-	public enum MultiSampleType { None = 0, TwoSamples = 2, FourSamples = 4, EightSamples = 8 }
+	public enum MultiSampleType { TwoSamples = 2, FourSamples = 4, EightSamples = 8 }
 
 	public class RenderState
 	{
@@ -16,18 +16,15 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public bool DepthBufferEnable
 		{
-			get { return device.DepthStencilState.DepthBufferEnable; }
 			set { device.DepthStencilState = value ? DepthStencilState.Default : DepthStencilState.None; }
 		}
 		public bool AlphaBlendEnable
 		{
-			get { return device.BlendState != BlendState.Opaque; }
 			set { device.BlendState = value ? BlendState.AlphaBlend : BlendState.Opaque; }
 		}
 		public CullMode CullMode
 		{
-			get { return device.RasterizerState.CullMode; }
-			set { device.RasterizerState = value == CullMode.None ? RasterizerState.CullNone : value == CullMode.CullClockwiseFace ? RasterizerState.CullClockwise : RasterizerState.CullCounterClockwise; }
+			set { device.RasterizerState = value == CullMode.CullClockwiseFace ? RasterizerState.CullClockwise : RasterizerState.CullCounterClockwise; }
 		}
 	}
 
@@ -73,11 +70,10 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 			public MultiSampleType MultiSampleType
 			{
-				get { return (MultiSampleType)pp.MultiSampleCount; }
 				set { pp.MultiSampleCount = (int)value; }
 			}
 			// MonoGame has no multisample quality levels: XNA's quality 0 is the only one there is.
-			public int MultiSampleQuality { get { return 0; } set { } }
+			public int MultiSampleQuality { set { } }
 		}
 	}
 }
