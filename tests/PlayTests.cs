@@ -159,7 +159,7 @@ namespace Tests
 		[Fact]
 		public void PadMovesEatCutSwapTurnClimbDownOntoTheGoalAndTheGoalRises()
 		{
-			StartPlay(0, 1);
+			StartPlay(1, 1);
 			BacterioPlusCellCtrl cells = Cells;
 			Move(PlusX, PlusX);
 			Assert.Equal(new Vector3(3, 1, 1), Head);
@@ -211,13 +211,16 @@ namespace Tests
 		// the goal is a block higher each level: step down onto it, walk onto it, climb onto it
 		static readonly Buttons[][] ontoGoal = { new[] { Buttons.Y }, new[] { PlusX }, new[] { Buttons.Y, PlusX } };
 
-		[Fact]
-		public void Mode3ClearsThreeLevelsAStageThenTheNextStageThenTheEnding()
+		// Mode 1 plays one level a stage, Mode 3 the stage's three
+		[Theory]
+		[InlineData(0, 1)]
+		[InlineData(1, 3)]
+		public void Mode1AndMode3ClearTheirLevelsAStageThenTheNextStageThenTheEnding(int mode, int levels)
 		{
-			StartPlay(1, 49);
+			StartPlay(mode, 49);
 			for (int s = 0; s < 2; s++)
 			{
-				for (int level = 0; level < 3; level++)
+				for (int level = 0; level < levels; level++)
 				{
 					RunUntil(() => stage.stageState == StageState.play, 800);
 					Assert.Equal(s == 0 ? "Basic" : "Step", Data.gameSetting.stageName);

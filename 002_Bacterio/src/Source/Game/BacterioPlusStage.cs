@@ -446,7 +446,7 @@ namespace Bacterio
                         {
                             gs.selectStageLevelSum = gs.stageStructure[(int)gs.difficultSelect].stageStructureList[ps.stageNow].stageDifficult.Count;
                         }
-                        else if (gs.gameMode == GameMode.modeTutorial)
+                        else if (gs.gameMode == GameMode.modeTutorial || gs.gameMode == GameMode.mode1)
                         {
                             gs.selectStageLevelSum = 1;
                         }
