@@ -8,6 +8,7 @@ using GardeTor.ModelCtrl;
 using GardeTor.TextFX;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
@@ -116,6 +117,11 @@ namespace Tests
 			Vector3[] boxes = { camera.cameraCanPosition[0] * 0.5f, -camera.cameraCanPosition[0] * 0.5f };
 			camera.UpdateAutoCamera(rays, box, boxes);
 			Assert.Equal(new Vector3(0, camera.autoRotationSpeed, 0), camera.cameraRotation);
+			// the static camera pitches on the stick's vertical axis
+			PadCtrl up = new PadCtrl();
+			up.Update(State(Vector2.Zero, new Vector2(0, 1), 0, 0));
+			camera.UpdateStaticCamera(up, Vector3.Zero);
+			Assert.Equal(-0.02f, camera.cameraRotation.X, 4);
 
 			AutoCamera auto = new AutoCamera(fixture.Game.GraphicsDevice, viewPosition.top, 10f);
 			Assert.Equal(fixture.Game.GraphicsDevice.Viewport.Height / 2, auto.viewport.Height);
@@ -124,6 +130,8 @@ namespace Tests
 			rays = auto.cameraCanPosition.Select(p => new Ray(Vector3.Zero, p)).ToArray();
 			Assert.Equal(new Vector3(0, auto.autoRotationSpeed, 0), auto.cameraDirection(rays, box, new[] { auto.cameraCanPosition[0] * 0.5f }));
 			Assert.Equal(Vector3.Zero, auto.cameraDirection(rays, box, new[] { new Vector3(0, -50, 0) }));
+			auto.UpdateAutoCamera(rays, box, new[] { new Vector3(0, -50, 0) });
+			Assert.Equal(Vector3.Zero, auto.cameraRotation);
 		}
 
 		[Fact]
@@ -166,6 +174,8 @@ namespace Tests
 			FieldInfo readerField = typeof(CliantServerModel).GetField("packetReader", BindingFlags.NonPublic | BindingFlags.Instance);
 			CliantServerOrder host = new CliantServerOrder(fixture.Game, null, null, 16, 4);
 			CliantServerOrder client = new CliantServerOrder(fixture.Game, null, null, 16, 4);
+			// the game's own gamer services component serves them all
+			Assert.Single(fixture.Game.Components.OfType<GamerServicesComponent>());
 			Assert.Equal("No Network Session.", client.JoinSession());
 			Assert.Null(host.CreateSession());
 			Assert.Null(client.JoinSession());

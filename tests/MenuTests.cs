@@ -303,6 +303,14 @@ namespace Tests
 				io.UpdateClearRecord(ps);
 				Assert.Equal(new[] { "Basic", "Step", "Stairs" }, io.GetStagesName(1, gs, ps));
 				Assert.Equal(new[] { "Basic", "????" }, io.GetStagesName(0, gs, ps));
+				// saved over the longer file ("-1" became "1") and loaded again
+				Guide.SimulateTrialMode = false;
+				io.SavePlayerRecordStart();
+				Guide.SimulateTrialMode = true;
+				StageFlowIO again = new StageFlowIO(ref gs, ref ps);
+				again.LoadPlayerRecordStart();
+				Assert.False(again.deadFlag);
+				Assert.Equal(new[] { "Basic", "Step", "Stairs" }, again.GetStagesName(1, gs, ps));
 			}
 			finally
 			{

@@ -437,6 +437,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CatastrophesAndCollapsesLeaveTheTopBlocksThatTheHeightsAreReadFrom()
+		{
+			// a column of feed, stage, stage; a low fallable block; a block that can't fall
+			StageData data = new StageData();
+			data.stageBlocks.Add(new PositionPlus(new Vector3(0, 0, 0), Blocks.feed, 0, true));
+			data.stageBlocks.Add(new PositionPlus(new Vector3(0, 1, 0), Blocks.stage, 0, true));
+			data.stageBlocks.Add(new PositionPlus(new Vector3(0, 2, 0), Blocks.stage, 0, true));
+			data.stageBlocks.Add(new PositionPlus(new Vector3(1, 0, 0), Blocks.stage, 0, true));
+			data.stageBlocks.Add(new PositionPlus(new Vector3(2, 0, 0), Blocks.stageFallDisable, 0, false));
+			data.Update();
+			// a catastrophe falls only on fallable tops under its height
+			Assert.Equal(new[] { new Vector3(1, 0, 0) }, data.GetCatastrophePositions(1, 1f));
+			Assert.Equal(1f, data.GetHeightRapid(new Vector3(0, 3, 0)));
+			Assert.Equal(2, data.GetTopFallableBlocksNum());
+			// a collapse turns the feed at the bottom of a column into stage
+			data.ChangeBottomBlocks();
+			Assert.Equal(Blocks.stage, data.stageBlocks[0].classify);
+			Assert.Equal(1f, data.GetHeightRapid(new Vector3(0, 3, 0)));
+		}
+
+		[Fact]
 		public void AdaptGameSettingTakesMode3LevelsFromTheStageAndEndlessFromTheLevelNumber()
 		{
 			GameSetting gs = new GameSetting();

@@ -172,6 +172,12 @@ namespace Tests
 			{
 				GameSelectorFlow flow = Editor();
 				Press(flow, Buttons.RightShoulder);
+				// User1's own start at (1,1,1) goes first: a stage takes one start
+				Press(flow, Buttons.DPadLeft);
+				Press(flow, Buttons.DPadUp);
+				Press(flow, Buttons.X);
+				Press(flow, Buttons.DPadDown);
+				Press(flow, Buttons.DPadRight);
 				for (int i = 0; i < kinds.Length; i++)
 				{
 					Press(flow, Buttons.B, i == 0 ? 0 : 1);
@@ -201,7 +207,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void EditorRefusesAnOccupiedPlaceRemovesBlocksAndAStartRemovedCanBePlacedElsewhere()
+		public void EditorRefusesAnOccupiedPlaceAndASecondStartRemovesBlocksAndAStartRemovedCanBePlacedElsewhere()
 		{
 			string saved = File.ReadAllText(UserStages);
 			try
@@ -212,17 +218,20 @@ namespace Tests
 				Press(flow, Buttons.X);
 				Press(flow, Buttons.B, 6);
 				Press(flow, Buttons.RightShoulder);
+				// User1's own start at (1,1,1) refuses a second one at (2,1,0); once removed, a start goes to (3,1,0)
 				Press(flow, Buttons.DPadLeft, 2);
 				Press(flow, Buttons.A);
+				Press(flow, Buttons.DPadRight);
+				Press(flow, Buttons.DPadUp);
 				Press(flow, Buttons.X);
-				Press(flow, Buttons.DPadLeft);
+				Press(flow, Buttons.DPadDown);
+				Press(flow, Buttons.DPadLeft, 2);
 				Press(flow, Buttons.A);
 				Save(flow);
 
 				StageData stage = new StageReader().ReadStage(UserStages, "User1");
 				Assert.DoesNotContain(stage.stageBlocks, b => b.position == Vector3.Zero);
-				Assert.DoesNotContain(stage.specialBlocks, b => b.position == new Vector3(2, 1, 0));
-				Assert.Contains(stage.specialBlocks, b => b.position == new Vector3(3, 1, 0));
+				Assert.Equal(new Vector3(3, 1, 0), stage.specialBlocks.Single().position);
 				Assert.Equal(new Vector3(3, 1, 0), stage.startPosition);
 			}
 			finally

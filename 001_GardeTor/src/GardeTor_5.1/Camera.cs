@@ -125,7 +125,7 @@ namespace GardeTor
         {
             if (pos == tPos)
             {
-                pos = (chaseCameraPosition - pos) / 2;
+                pos = (chaseCameraPosition + pos) / 2;
             }
 
             chaseCameraPosition = pos * adaptSpeed + chaseCameraPosition * (1 - adaptSpeed);
@@ -366,8 +366,8 @@ namespace GardeTor
         {
             if (padCtrl.stickR.X > 0.8f) { cameraRotation.Y += (-0.8f + padCtrl.stickR.X) / 10; }
             if (padCtrl.stickR.X < -0.8f) { cameraRotation.Y -= (-0.8f - padCtrl.stickR.X) / 10; }
-            if (padCtrl.stickR.Y > 0.8f) { cameraRotation.X -= (-0.8f + padCtrl.stickR.X) / 10; }
-            else if (padCtrl.stickR.Y < -0.8f) { cameraRotation.X += (-0.8f - padCtrl.stickR.X) / 10; }
+            if (padCtrl.stickR.Y > 0.8f) { cameraRotation.X -= (-0.8f + padCtrl.stickR.Y) / 10; }
+            else if (padCtrl.stickR.Y < -0.8f) { cameraRotation.X += (-0.8f - padCtrl.stickR.Y) / 10; }
 
             if (padCtrl.clickRTS)
             {

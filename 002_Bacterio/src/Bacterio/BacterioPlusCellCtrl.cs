@@ -82,7 +82,7 @@ namespace Bacterio
         #region [Dispose]
         public void Dispose()
         {
-            
+            spBatch.Dispose();
         }
         #endregion [Dispose]
 

@@ -284,13 +284,13 @@ namespace Bacterio{
 			storageDevice = Guide.EndShowStorageDeviceSelector(ar);
 			if (storageDevice != null && storageDevice.IsConnected){
 				try {
-					StorageContainer container = storageDevice.OpenContainer("Bacterio");
+					using StorageContainer container = storageDevice.OpenContainer("Bacterio");
 					deviceFailFlag = false;completeLoad = false;
 				
 					string filenamebox2 = Path.Combine(container.Path, "playerRecordData2.xml");
 					if (File.Exists(filenamebox2)) {
 						XmlSerializer serializer = new XmlSerializer(typeof(PlayerRecordData));
-						FileStream stream = new FileStream(filenamebox2, FileMode.Open);
+						using FileStream stream = new FileStream(filenamebox2, FileMode.Open);
 						playerRecordData = (PlayerRecordData)serializer.Deserialize(stream);
 						stream.Close();
 						stream.Dispose();
@@ -310,7 +310,7 @@ namespace Bacterio{
 					if(File.Exists(filenameptgs)){
 						try{
 							XmlSerializer serializer = new XmlSerializer(typeof(PlayerGameSetting));
-							FileStream stream = new FileStream(filenameptgs, FileMode.Open);
+							using FileStream stream = new FileStream(filenameptgs, FileMode.Open);
 							playerGameSetting = (PlayerGameSetting)serializer.Deserialize(stream);
 						
 							stream.Close();
@@ -393,7 +393,7 @@ namespace Bacterio{
 
 				deviceFailFlag = false;
 				XmlSerializer serializer = new XmlSerializer(typeof(PlayerRecordData));
-				FileStream stream = new FileStream(filenamebox2, FileMode.Open);
+				FileStream stream = new FileStream(filenamebox2, FileMode.Truncate);
 				serializer.Serialize(stream, playerRecordData);
 				stream.Close();
 				stream.Dispose();

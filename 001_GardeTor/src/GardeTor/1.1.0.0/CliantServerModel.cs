@@ -58,7 +58,8 @@ namespace GardeTor
             content = c;
             maxGamers = mGamers;
             maxLocalGamers = mLocalGamers;
-            game.Components.Add(new GamerServicesComponent(game));
+            if (!game.Components.OfType<GamerServicesComponent>().Any())
+                game.Components.Add(new GamerServicesComponent(game));
         }
 
         /// <summary>

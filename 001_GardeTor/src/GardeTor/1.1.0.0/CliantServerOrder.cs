@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -56,7 +57,8 @@ namespace GardeTor
             content = c;
             maxGamers = mGamers;
             maxLocalGamers = mLocalGamers;
-            game.Components.Add(new GamerServicesComponent(game));
+            if (!game.Components.OfType<GamerServicesComponent>().Any())
+                game.Components.Add(new GamerServicesComponent(game));
         }
 
         /// <summary>

@@ -153,7 +153,7 @@ namespace Bacterio
             }
             else
             {
-                return 5;
+                return 9;
             }
         }
 
@@ -483,7 +483,7 @@ namespace Bacterio
         }
         public List<Vector3> GetCatastrophePositions(int maxY, float fillRate)
         {
-            List<PositionPlusRapid> vec = topBlocks;
+            List<PositionPlusRapid> vec = new List<PositionPlusRapid>(topBlocks);
 
             for (int i = 0; i < vec.Count; i++)
             {
@@ -820,7 +820,7 @@ namespace Bacterio
 
         public void ChangeBottomBlocks()
         {
-            List<PositionPlusRapid> toProcess = new List<PositionPlusRapid>(topBlocks);
+            List<PositionPlusRapid> toProcess = topBlocks.ConvertAll(t => new PositionPlusRapid(t.position, t.fallEnable));
 
             for (int i = 0; i < stageBlocks.Count; i++)
             {

@@ -1408,7 +1408,7 @@ namespace Bacterio
                 }
                 else if (stageData.collapseBlocks[i].classify == Blocks.stage || stageData.collapseBlocks[i].classify == Blocks.stageFallDisable || stageData.collapseBlocks[i].classify == Blocks.hiddenGoal)
                 {
-                    RenderBasicAlpha(modelStageBoxFeed, stageData.collapseBlocks[i].position,
+                    RenderBasicAlpha(modelStageBox, stageData.collapseBlocks[i].position,
                         stageData.collapseBlocks[i].rotateSpeed,
                         1 - (float)gameSetting.regularCollapseCount / gameSetting.regularCollapseCountMax,
                         camera.view, camera.projection);

@@ -106,8 +106,13 @@ namespace GardeTor
                 i[a] = impactCtrl.CountRayIntersectsBoundingBox(ray[a], model, pos);
             }
             int n = i.Min();
+            //レイが何処にもあたらなかったとき
+            if (n == i[0])
+            {
+                cameraRotation += Vector3.Zero;
+            }
             //右に向ける
-            if (n == i[1])
+            else if (n == i[1])
             {
                 cameraRotation += new Vector3(0f, autoRotationSpeed, 0f);
             }

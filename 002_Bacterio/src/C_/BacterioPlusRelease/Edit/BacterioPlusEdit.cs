@@ -205,6 +205,7 @@ namespace Bacterio
             camera = new Camera(graphics, viewPosition.Back, 15);
             stageReader = new StageReader("Content/UserStageDataXML.xml", editID);
             stageData = stageReader.ReadStage("Content/UserStageDataXML.xml", editID);
+            setStartPositionFlag = stageData.specialBlocks.Exists(b => b.classify == Blocks.start);
             gameSetting.initialBoxes = stageData.gameSetting.initialBoxes;
             gameSetting.maxFallHeight = stageData.gameSetting.maxFallHeight;
             gameSetting.startFallHeight = stageData.gameSetting.startFallHeight;
