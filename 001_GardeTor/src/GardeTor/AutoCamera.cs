@@ -58,40 +58,40 @@ namespace GardeTor
             projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, (float)viewport.Width / (float)viewport.Height, 0.1f, 1000f);
         }
 
-        public void UpdateCameraInfo(float camDis,float camHeigt)
+        public void UpdateCameraInfo(float camDis,float camHeight)
         {
         }
         //カメラの向くべき
         public Vector3 cameraDirection(Ray[] ray, Model model, Vector3[] pos)
         {
-            int[] i = new int[ray.Length];
-            for (int a = 0; a < i.Length; a++)
+            int[] impact = new int[ray.Length];
+            for (int i = 0; i < impact.Length; i++)
             {
-                i[a] = impactCtrl.CountRayIntersectsBoundingBox(ray[a], model, pos);
+                impact[i] = impactCtrl.CountRayIntersectsBoundingBox(ray[i], model, pos);
             }
-            int n = i.Min();
+            int hit = impact.Min();
             //レイが何処にもあたらなかったとき
-            if (n == i[0])
+            if (hit == impact[0])
             {
                 return Vector3.Zero;
             }
             //右に向ける
-            if (n == i[1])
+            if (hit == impact[1])
             {
                 return new Vector3(0f, autoRotationSpeed, 0f);
             }
             //左に向ける
-            if (n == i[2])
+            if (hit == impact[2])
             {
                 return new Vector3(0, -autoRotationSpeed, 0f);
             }
             //下に向ける
-            if (n == i[3])
+            if (hit == impact[3])
             {
                 return new Vector3(autoRotationSpeed, 0f, 0f);
             }
             //上に向ける
-            if (n == i[4])
+            if (hit == impact[4])
             {
                 return new Vector3(-autoRotationSpeed, 0f, 0f);
             }
@@ -100,34 +100,34 @@ namespace GardeTor
         //カラメの向きを自動で調整
         public void UpdateAutoCamera(Ray[] ray, Model model, Vector3[] pos)
         {
-            int[] i = new int[ray.Length];
-            for (int a = 0; a < i.Length; a++)
+            int[] impact = new int[ray.Length];
+            for (int i = 0; i < impact.Length; i++)
             {
-                i[a] = impactCtrl.CountRayIntersectsBoundingBox(ray[a], model, pos);
+                impact[i] = impactCtrl.CountRayIntersectsBoundingBox(ray[i], model, pos);
             }
-            int n = i.Min();
+            int hit = impact.Min();
             //レイが何処にもあたらなかったとき
-            if (n == i[0])
+            if (hit == impact[0])
             {
                 cameraRotation += Vector3.Zero;
             }
             //右に向ける
-            else if (n == i[1])
+            else if (hit == impact[1])
             {
                 cameraRotation += new Vector3(0f, autoRotationSpeed, 0f);
             }
             //左に向ける
-            else if (n == i[2])
+            else if (hit == impact[2])
             {
                 cameraRotation += new Vector3(0, -autoRotationSpeed, 0f);
             }
             //下に向ける
-            else if (n == i[3])
+            else if (hit == impact[3])
             {
                 cameraRotation += new Vector3(autoRotationSpeed, 0f, 0f);
             }
             //上に向ける
-            else if (n == i[4])
+            else if (hit == impact[4])
             {
                 cameraRotation += new Vector3(-autoRotationSpeed, 0f, 0f);
             }
@@ -150,21 +150,21 @@ namespace GardeTor
             //cameraRotation.X は Y軸、cameraRotation.Y はX軸
             if (padCtrl.stickR.X > 0.8f)
             {
-                cameraRotation.Y += (-(0.8f) + padCtrl.stickR.X) / 10;
+                cameraRotation.Y += (-0.8f + padCtrl.stickR.X) / 10;
             }
             if (padCtrl.stickR.X < -0.8f)
             {
-                cameraRotation.Y -= (-(0.8f) - padCtrl.stickR.X) / 10;
+                cameraRotation.Y -= (-0.8f - padCtrl.stickR.X) / 10;
             }
             if (padCtrl.stickR.Y > 0.5f)
             {
                 if(cameraRotation.X < MathHelper.ToRadians(60))
-                cameraRotation.X += (-(0.5f) + padCtrl.stickR.Y) / 20;
+                cameraRotation.X += (-0.5f + padCtrl.stickR.Y) / 20;
             }
             else if(padCtrl.stickR.Y < -0.5f)
             {
                 if (cameraRotation.X > 0)
-                    cameraRotation.X -= (-(0.5f) - padCtrl.stickR.Y) / 20;
+                    cameraRotation.X -= (-0.5f - padCtrl.stickR.Y) / 20;
             }
             goalTargetPosition = pos;
             nowTargetPosition = (goalTargetPosition * adaptSpeed) + (nowTargetPosition * (1 - adaptSpeed));

@@ -187,24 +187,24 @@ namespace GardeTor
             //レイが当たってない時のカメラ自動回転処理
             if (impact[0] != 0)
             {
-                int HIT = impact.Min();
-                int NO = impact.Max();
+                int hitMin = impact.Min();
+                int hitMax = impact.Max();
 
-                if (HIT != NO)
+                if (hitMin != hitMax)
                 {
-                    if (HIT == impact[1])
+                    if (hitMin == impact[1])
                     {
                         cameraRotation += new Vector3(0, autoRotationSpeed, 0);
                     }
-                    else if (HIT == impact[2])
+                    else if (hitMin == impact[2])
                     {
                         cameraRotation += new Vector3(0, -autoRotationSpeed, 0);
                     }
-                    else if (HIT == impact[3])
+                    else if (hitMin == impact[3])
                     {
                         cameraRotation += new Vector3(autoRotationSpeed, 0, 0);
                     }
-                    else if (HIT == impact[4])
+                    else if (hitMin == impact[4])
                     {
                         cameraRotation += new Vector3(-autoRotationSpeed, 0, 0);
                     }

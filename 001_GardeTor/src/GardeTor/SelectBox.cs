@@ -8,7 +8,7 @@ namespace GardeTor
         GraphicsDevice graphics;
         SpriteBatch spBatch;
         SpriteFont spFont;
-        Vector2 posiiton;
+        Vector2 position;
         PresentationParameters pp;
 
         public Selection selection;
@@ -23,7 +23,7 @@ namespace GardeTor
             strTitle = strT;
             strYes = strY;
             strNo = strN;
-            posiiton = pos;
+            position = pos;
             selection = Selection.none;
         }
 
@@ -49,8 +49,8 @@ namespace GardeTor
         {
             spBatch.Begin();
             string str = strTitle;
-            spBatch.DrawString(spFont, str, posiiton+Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
-            spBatch.DrawString(spFont, str, posiiton, Color.White, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position+Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position, Color.White, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
 
             Vector2 pos = new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y * 2);
 
@@ -60,8 +60,8 @@ namespace GardeTor
             {
                 color = Color.White;
             }
-            spBatch.DrawString(spFont, str, posiiton + new Vector2 (-pos.X,pos.Y) + Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
-            spBatch.DrawString(spFont, str, posiiton + new Vector2(-pos.X, pos.Y) , color, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position + new Vector2 (-pos.X,pos.Y) + Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position + new Vector2(-pos.X, pos.Y) , color, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
 
             str = strNo;
             color = Color.Gray;
@@ -69,8 +69,8 @@ namespace GardeTor
             {
                 color = Color.White;
             }
-            spBatch.DrawString(spFont, str, posiiton + new Vector2(pos.X, pos.Y) + Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
-            spBatch.DrawString(spFont, str, posiiton + new Vector2(pos.X, pos.Y) , color , 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position + new Vector2(pos.X, pos.Y) + Vector2.One, Color.Black, 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
+            spBatch.DrawString(spFont, str, position + new Vector2(pos.X, pos.Y) , color , 0, new Vector2(spFont.MeasureString(str).X / 2, spFont.MeasureString(str).Y / 2), 1, SpriteEffects.None, 1);
 
             spBatch.End();
         }
