@@ -16,8 +16,8 @@ namespace Bacterio
 			XmlDocument xmldocument = new XmlDocument();
 			xmldocument.Load("Content/UserStageDataXML.xml");
 			//root
-			XmlElement forroot = xmldocument.DocumentElement;
-			XmlNodeList documentnodes = forroot.SelectNodes("/stageData/stage");
+			XmlElement root = xmldocument.DocumentElement;
+			XmlNodeList documentnodes = root.SelectNodes("/stageData/stage");
 			 int sameID=documentnodes.Count;
 			XmlNode stageDataNode = xmldocument.SelectSingleNode("/stageData");
 			XmlElement stageElement = xmldocument.CreateElement("stage");
@@ -100,10 +100,10 @@ namespace Bacterio
 			XmlDocument xmldocument = new XmlDocument();
 			xmldocument.Load("Content/UserStageDataXML.xml");
 			//root
-			XmlElement forroot = xmldocument.DocumentElement;
+			XmlElement root = xmldocument.DocumentElement;
 		   
 			XmlNode docNode = null;
-			foreach (XmlElement stageNode in forroot.SelectNodes("/stageData/stage"))
+			foreach (XmlElement stageNode in root.SelectNodes("/stageData/stage"))
 			{
 				if (stageNode.HasAttribute("ID") && stageNode.GetAttribute("ID") == (ID ?? ""))
 				{
@@ -113,7 +113,7 @@ namespace Bacterio
 			}
 			 if (docNode != null)
 			 {
-				 forroot.RemoveChild(docNode);
+				 root.RemoveChild(docNode);
 		
 						}
 			 xmldocument.Save("Content/UserStageDataXML.xml");

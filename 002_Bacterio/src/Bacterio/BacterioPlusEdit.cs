@@ -82,10 +82,10 @@ namespace Bacterio
             else if (difficult == 2) ID = "H" + ID;
             else if (difficult == 3) ID = "L" + ID;
         }
-        public void CalculateScore(int bLength, int frameCount, int tailDamege, bool skillUse)
+        public void CalculateScore(int bLength, int frameCount, int tailDamage, bool skillUse)
         {
             if (frameCount%60==0) totalScore += (bLength * (stageNow + 1) + levelNow) * (difficult + 1);
-            if (tailDamege != 0) totalScore -= (tailDamege * (stageNow + 1) + levelNow) * 5 * (difficult + 1);
+            if (tailDamage != 0) totalScore -= (tailDamage * (stageNow + 1) + levelNow) * 5 * (difficult + 1);
         }
         public void CalculateScoreForLevelClear(int bLength)
         {
@@ -227,9 +227,9 @@ namespace Bacterio
             quitFlag = false;
         }
 
-        public void Update(PadCtrl PAD)
+        public void Update(PadCtrl pad)
         {
-            padCtrl = PAD;
+            padCtrl = pad;
             if (editSelect == EditSelect.edit)
             {
                 if (padCtrl.clickY) editSelect = EditSelect.save;

@@ -73,7 +73,7 @@ namespace Bacterio
         protected bool poseFlag;
         protected bool optionFlag;
 
-        private DrawInformation drawInfomation;
+        private DrawInformation drawInformation;
 
         private bool autoCameraFlag = false;
         private ImpactCtrl impactCtrl;
@@ -197,7 +197,7 @@ namespace Bacterio
                 = new BacterioPlusCellCtrl(graphics, content, camera, gameSetting, audioCtrl, stageData);
 
             rnd = new Random(Environment.TickCount);
-            drawInfomation = new DrawInformation(graphics, content);
+            drawInformation = new DrawInformation(graphics, content);
 
             impactCtrl = new ImpactCtrl();
 
@@ -503,7 +503,7 @@ namespace Bacterio
                 if (levelStartCount > levelStartCountMax)
                 {
                     gs.AdaptGameSetting(ps.stageNow, ps.levelNow);
-                    drawInfomation.Update(gameSetting, playerStatus, stageFrameCount);
+                    drawInformation.Update(gameSetting, playerStatus, stageFrameCount);
                     stageState = StageState.play;
                 }
                 if (gameSetting.regularCollapseFlag)
@@ -629,7 +629,7 @@ namespace Bacterio
 
                 else
                 {
-                    drawInfomation.Update(gameSetting, playerStatus, stageFrameCount);
+                    drawInformation.Update(gameSetting, playerStatus, stageFrameCount);
                     stageFrameCount++;
 
                     audioCtrl.Update(camera.cameraPosition,
@@ -1193,7 +1193,7 @@ namespace Bacterio
 
                 if (!simpleMode)
                 {
-                    drawInfomation.Draw();
+                    drawInformation.Draw();
                 }
 
                 if (poseFlag)
@@ -1226,7 +1226,7 @@ namespace Bacterio
                             }
                         }
                         poseMenu.Draw(true);
-                        drawInfomation.DrawHelp();
+                        drawInformation.DrawHelp();
 
 
                     }

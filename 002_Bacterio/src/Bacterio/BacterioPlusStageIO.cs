@@ -413,7 +413,7 @@ namespace Bacterio{
 
 			foreach(var stages in stagesList){
 				string diff = (string) stages.Attribute("difficult");
-				List<StageStructureSingle> StageStructureList = new List<StageStructureSingle>();
+				List<StageStructureSingle> stageStructureList = new List<StageStructureSingle>();
 				foreach(var stage in stages.Elements("Stage")){
 					StageStructureSingle stageStructure = new StageStructureSingle();
 					stageStructure.stageDifficult = new List<Difficult>();
@@ -421,19 +421,19 @@ namespace Bacterio{
 					stageStructure.stageID = (int)stage.Element("StageSequence");
 					foreach(var diffi in stage.Elements("StageDifficult")){
 						string diffName = diffi.Value;
-						var Difficults =
+						var difficults =
 							from ele in difficultList
 							where ele.DifficultName == diffName
 							select ele;
 
-						foreach(var Difficult in Difficults){
-							stageStructure.stageDifficult.Add(Difficult);
+						foreach(var difficult in difficults){
+							stageStructure.stageDifficult.Add(difficult);
 						}
 					}
-					StageStructureList.Add(stageStructure);
+					stageStructureList.Add(stageStructure);
 				}
 
-				gs.stageStructure.Add(new StageStructure(diff, StageStructureList));
+				gs.stageStructure.Add(new StageStructure(diff, stageStructureList));
 			}
 		}
 
@@ -442,15 +442,15 @@ namespace Bacterio{
 			var difficultLevels =
 				from el in xDoc.Descendants("DifficultLevel")
 				select el;
-			foreach(var DifficultLevel in difficultLevels){
+			foreach(var difficultLevel in difficultLevels){
 				Difficult difficult = new Difficult();
-				difficult.DifficultName = (string) DifficultLevel.Element("DifficultName");
-				difficult.InitialBoxesCount = (int) DifficultLevel.Element("InitialBoxesCount");
-				difficult.SameFallCount = (int) DifficultLevel.Element("SameFallCount");
-				difficult.FallFramePer = (int) DifficultLevel.Element("FallFramePer");
-				difficult.FallSpeed = (float) DifficultLevel.Element("FallSpeed");
-				difficult.CatastropheFramePer = (int) DifficultLevel.Element("CatastropheFramePer");
-				difficult.CatastropheFillRate = (float) DifficultLevel.Element("CatastropheFillRate");
+				difficult.DifficultName = (string) difficultLevel.Element("DifficultName");
+				difficult.InitialBoxesCount = (int) difficultLevel.Element("InitialBoxesCount");
+				difficult.SameFallCount = (int) difficultLevel.Element("SameFallCount");
+				difficult.FallFramePer = (int) difficultLevel.Element("FallFramePer");
+				difficult.FallSpeed = (float) difficultLevel.Element("FallSpeed");
+				difficult.CatastropheFramePer = (int) difficultLevel.Element("CatastropheFramePer");
+				difficult.CatastropheFillRate = (float) difficultLevel.Element("CatastropheFillRate");
 
 				difficultList.Add(difficult);
 			}

@@ -15,7 +15,7 @@ namespace Bacterio
         WindowText windowText;
         Vector2 windowPosition;
         Vector2 textPosition;
-        Vector2 imagePositioin;
+        Vector2 imagePosition;
         bool firstFlag = true;
         bool oneTimeClickAFlag;
         bool simplePose;
@@ -36,7 +36,7 @@ namespace Bacterio
             windowText = new WindowText(g, content);
             windowPosition = new Vector2((g.PresentationParameters.BackBufferWidth - 820) / 2, 100);
             textPosition = windowPosition + new Vector2(10, 10);
-            imagePositioin = windowPosition + new Vector2(10, 210);
+            imagePosition = windowPosition + new Vector2(10, 210);
 
             images[0] = content.Load<Texture2D>("tu_blank");
             images[1] = content.Load<Texture2D>("tu_move");
@@ -510,7 +510,7 @@ namespace Bacterio
                     {
                         if (gameSetting.moveSimple)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[1], new string[5] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[1], new string[5] {
                             "チュートリアルへようこそ。",
                             "赤いブロックがあなたの操作するバクテリオです。",
                             "移動は方向パッドか左スティックで行います。",
@@ -520,7 +520,7 @@ namespace Bacterio
                         }
                         else
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[1], new string[5] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[1], new string[5] {
                             "チュートリアルへようこそ。",
                             "赤いブロックがあなたの操作するバクテリオです。",
                             "方向パッドか左スティックで移動方向を決め、左か右トリガーで前進します。",
@@ -533,7 +533,7 @@ namespace Bacterio
                     {
                         if (gameSetting.moveSimple)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[1], new string[5] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[1], new string[5] {
                             "Welcome to the tutorial. ",
                             "The red blocks are your character, Bacterio.",
                             "Use the D-Pad or the Left thumb stick to move Bacterio around.",
@@ -543,7 +543,7 @@ namespace Bacterio
                         }
                         else
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[1], new string[6] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[1], new string[6] {
                             "Welcome to the tutorial. ",
                             "The red blocks are your character, Bacterio.",
                             "Use the D-Pad or the Left thumb stick to select Bacterio's direction.",
@@ -562,7 +562,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[9], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[9], new string[3] {
                         "おめでとう。",
                         "見難ければ右スティックでカメラを動かしてください。",
                         "さて、次に進みましょう。",
@@ -570,7 +570,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[9], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[9], new string[3] {
                         "Congratulations!",
                         "You can adjust the camera angle with the Right thumb stick.",
                         "Let's go to the next step.",
@@ -587,7 +587,7 @@ namespace Bacterio
                     {
                         if (gameSetting.useClimbDownButton)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                             "バクテリオはブロックを登ることができます。",
                             "登りたいブロックの前でYボタンを押してください。",
                             });
@@ -596,14 +596,14 @@ namespace Bacterio
                         {
                             if (gameSetting.moveSimple)
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                                 "バクテリオはブロックを登ることができます。",
                                 "操作は移動と同じで方向パッドか左スティックです",
                                 });
                             }
                             else
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                                 "バクテリオはブロックを登ることができます。",
                                 "操作は移動と同じで方向パッドか左スティックとトリガーです。",
                                 });
@@ -614,7 +614,7 @@ namespace Bacterio
                     {
                         if (gameSetting.useClimbDownButton)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                             "Bacterio can only climb up 1 block height.",
                             "Push Y Button",
                             });
@@ -623,14 +623,14 @@ namespace Bacterio
                         {
                             if (gameSetting.moveSimple)
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                                 "Bacterio can only climb up 1 block height.",
                                 "Use the D-Pad or the Left thumb stick to move.",
                                 });
                             }
                             else
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[2], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[2], new string[2] {
                                 "Bacterio can only climb up 1 block height.",
                                 "Use the D-Pad or the Left thumb stick and the Trigger to move.",
                                 });
@@ -646,12 +646,12 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "ただし、登ることのできる高さは1つまでです。" });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "Bacterio can't climb 2 or more blocks." });
                     }
                 }
@@ -662,14 +662,14 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "おめでとう。",
                         "次に進んでみましょう。"
                         });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "Congratulations!",
                         "Let's go to the next step."
                         });
@@ -684,7 +684,7 @@ namespace Bacterio
                     {
                         if (gameSetting.useClimbDownButton)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                             "バクテリオはブロックから降りることもできます。",
                             "Yボタンを押してください。" });
                         }
@@ -692,13 +692,13 @@ namespace Bacterio
                         {
                             if (gameSetting.moveSimple)
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                                 "バクテリオはブロックから降りることもできます。",
                                 "同様に方向パッドか左スティックを使ってください。" });
                             }
                             else
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                                 "バクテリオはブロックから降りることもできます。",
                                 "同様に方向パッドか左スティックとトリガーを使ってください。" });
                             }
@@ -708,7 +708,7 @@ namespace Bacterio
                     {
                         if (gameSetting.useClimbDownButton)
                         {
-                            windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                            windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                             "Bacterio can only go down 1 block height at a time.",
                             "Push Y Button.",
                             });
@@ -717,14 +717,14 @@ namespace Bacterio
                         {
                             if (gameSetting.moveSimple)
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                                 "Bacterio can only go down 1 block height at a time.",
                                 "Use the D-Pad to move.",
                                 });
                             }
                             else
                             {
-                                windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[3], new string[2] {
+                                windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[3], new string[2] {
                                 "Bacterio can only go down 1 block height at a time.",
                                 "Use the D-Pad or the Left thumb stick and the Trigger to move.",
                                 });
@@ -740,12 +740,12 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "そうそう、登るときと同じく1つの高さしか無理です。" }); 
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "Bacterio can't go down 2 or more blocks." });
                     }
                 }
@@ -757,14 +757,14 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "おめでとう。",
                         "さて次です。"
                         });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "Congratulations!",
                         "Let's go to the next step."
                         });
@@ -789,7 +789,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[6], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[6], new string[4] {
                         "バクテリオは後退することはできません。",
                         "かわりに頭の位置と尻尾の位置を交換する能力を持っています。",
                         "この能力を使えば方向転換して後ろ側へすすむこともできます。",
@@ -798,7 +798,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[6], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[6], new string[3] {
                         "Bacterio can't move backwards...",
                         "But you can change directions (swap head and tail).",
                         "Use B to change directions.",
@@ -809,7 +809,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[4], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[4], new string[4] {
                         "バクテリオは目の前の緑色のブロックを食べることができます。",
                         "しかし、上にブロックが重なっているときは危険なので食べれません。",
                         "たべたブロック数に応じてバクテリオは成長し、伸びていきます。",
@@ -818,7 +818,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[4], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[4], new string[4] {
                         "Bacterio can eat green blocks in front of him.",
                         "However, Bacterio cannot eat blocks that are stacked 2 or higher.",
                         "Bacterio's body gets longer with each block he eats.",
@@ -845,7 +845,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[5], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[5], new string[4] {
                         "また、バクテリオは自分の身体を切り離すこともできます。",
                         "切り離すと尻尾の先端から緑のブロックに変化して落下します。",
                         "しかし生命を維持する心臓と頭の二か所は切り離せません。",
@@ -854,7 +854,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[5], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[5], new string[4] {
                         "Bacterio can turn his tail back into green blocks by pressing A",
                         "When you press A, the last tail block becomes a green block.",
                         "Bacterio can create green blocks ",
@@ -881,7 +881,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[4] {
                         "なお、切り離したブロックを再び食べて取り込むこともできます。",
                         "ブロックを食べたり切り離すことを利用し、",
                         "足場を作り、生き延びる道を探してみてください。",
@@ -890,7 +890,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[3] {
                         "Green blocks can be eaten again, ",
                         "or used to climb up to higher places.",
                         "Let's go to the next step.",
@@ -916,7 +916,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[7], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[7], new string[3] {
                         "バクテリオは前に進まずに頭だけ方向転換することもできます。",
                         "RBボタンで時計回り、LBボタンで反時計回りに回転します。",
                         "実際に動かしてブロックを食べてみましょう。"
@@ -924,7 +924,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[7], new string[3] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[7], new string[3] {
                         "Press the Left or Right shoulder button",
                         "to turn Bacterio's head without moving.",
                         "Try turning and eating the green block.",
@@ -935,14 +935,14 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "おめでとう",
                         "さて、次へ行きましょう。"
                         });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "Congratulations!",
                         "Let's go to the next step."
                         });
@@ -956,7 +956,7 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[8], new string[4] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[8], new string[4] {
                         "バクテリオを殺すためのブロックが天から降ってきます。",
                         "地面に接触すると食べることのできる緑のブロックに変わります。",
                         "落下中に接触すると尻尾までの部分は強制的に切断されます。",
@@ -965,7 +965,7 @@ namespace Bacterio
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[8], new string[5] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[8], new string[5] {
                         "Falling blocks are dangerous!",
                         "Falling blocks become edible green blocks when they land.",
                         "If they land on Bacterio's body, ",
@@ -982,14 +982,14 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "これは、チュートリアルなので、死にはしませんご安心を。",
                         "さて、最後です。"
                         });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "Don't mind, this is tutorial.",
                         "Let's go to the next step."
                         });
@@ -1014,12 +1014,12 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "ここまで使った知識を元にゴールまで辿り着いてください。" });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[1] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[1] {
                         "Let's try to clear this stage." });
                     }
                 }
@@ -1031,14 +1031,14 @@ namespace Bacterio
                 {
                     if (jpMode)
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "おめでとう。",
                         "これですべて終わりです、一秒でも長生きすることお祈りします。"
                         });
                     }
                     else
                     {
-                        windowText.DrawWindowText(windowPosition, imagePositioin, textPosition, images[0], new string[2] {
+                        windowText.DrawWindowText(windowPosition, imagePosition, textPosition, images[0], new string[2] {
                         "Congratulations!",
                         "This is the end of the tutorial.",
                         });

@@ -83,37 +83,37 @@ namespace Bacterio{
 
 		public void AdaptGameSetting(int stageNow, int levelNow){
 			if (gameMode == GameMode.endless) {
-				int hoge = levelNow;
+				int difficultIndex = levelNow;
 				//endlessに対応する値を代入して処理を回せば大丈夫だと思った
 				if(difficultSelect == DifficultSelect.Normal){
-					hoge += 2;
+					difficultIndex += 2;
 				}else if(difficultSelect == DifficultSelect.Hard){
-					hoge += 4;
+					difficultIndex += 4;
 				}else if(difficultSelect == DifficultSelect.Lunatic){
-					hoge = 10;
+					difficultIndex = 10;
 				}
-				if(hoge > 10){
-					hoge = 10;
+				if(difficultIndex > 10){
+					difficultIndex = 10;
 				}
 
 				if(levelNow % 3 == 1){
-					hoge += 12;
+					difficultIndex += 12;
 				}else if(levelNow % 3 == 2){
-					hoge += 24;
+					difficultIndex += 24;
 				}
 
-				sameFallCount = difficultList[hoge].SameFallCount;
+				sameFallCount = difficultList[difficultIndex].SameFallCount;
 				if(levelNow != 0){
 					if(sameFallCount == 0){
 						sameFallCount = 1;
 					}
 				}
 				
-				fallFramePer = difficultList[hoge].FallFramePer;
-				fallSpeed = difficultList[hoge].FallSpeed;
-				catastropheFramePer = difficultList[hoge].CatastropheFramePer;
-				catastropheFillRate = difficultList[hoge].CatastropheFillRate;
-				stageDiffLevelName = difficultList[hoge].DifficultName;
+				fallFramePer = difficultList[difficultIndex].FallFramePer;
+				fallSpeed = difficultList[difficultIndex].FallSpeed;
+				catastropheFramePer = difficultList[difficultIndex].CatastropheFramePer;
+				catastropheFillRate = difficultList[difficultIndex].CatastropheFillRate;
+				stageDiffLevelName = difficultList[difficultIndex].DifficultName;
 				stageDiffLevelName = stageDiffLevelName.Remove(stageDiffLevelName.Length -1,1);
 				stageDiffLevelName = stageDiffLevelName.Replace("mini","");
 				//最初の文字を大文字に

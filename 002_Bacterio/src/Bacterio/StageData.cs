@@ -644,10 +644,10 @@ namespace Bacterio
         }
         public void UpdateHeightRapid(List<BacterioPlusFallBox> bpBox)
         {
-            RapidB(RapidA(bpBox));
+            UpdateDistanceFromFallBox(GetLowestFallBoxes(bpBox));
         }
 
-        public List<Vector3> RapidA(List<BacterioPlusFallBox> bpBox)
+        public List<Vector3> GetLowestFallBoxes(List<BacterioPlusFallBox> bpBox)
         {
             List<Vector3> fbBlock = new List<Vector3>();
             for (int i = 0; i < bpBox.Count; i++)
@@ -674,7 +674,7 @@ namespace Bacterio
             return fbBlock;
         }
 
-        public void RapidB(List<Vector3> fb)
+        public void UpdateDistanceFromFallBox(List<Vector3> fb)
         {
 
             for (int i = 0; i < stageBlocks.Count; i++)
