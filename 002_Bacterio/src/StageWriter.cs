@@ -15,10 +15,6 @@ namespace Bacterio
 		{
 			XmlDocument xmldocument = new XmlDocument();
 			xmldocument.Load("Content/UserStageDataXML.xml");
-			//root
-			XmlElement root = xmldocument.DocumentElement;
-			XmlNodeList documentnodes = root.SelectNodes("/stageData/stage");
-			 int sameID=documentnodes.Count;
 			XmlNode stageDataNode = xmldocument.SelectSingleNode("/stageData");
 			XmlElement stageElement = xmldocument.CreateElement("stage");
 			stageDataNode.AppendChild(stageElement);

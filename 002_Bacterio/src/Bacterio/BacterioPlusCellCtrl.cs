@@ -352,7 +352,6 @@ namespace Bacterio
 
         private bool PreyCell(ref StageData stData)
         {
-            float movY = bacterioCells[0].position.Y;
             int rotY = bacterioCells[0].rotateY;
             bool preyFlag = false;
             Vector3 newPos = Vector3.Zero;
@@ -613,7 +612,7 @@ namespace Bacterio
 
 
             #region [3d]
-            int camDir = -1; ;
+            int camDir = -1;
             int headDir = -1;
 
             Vector3 cameraForward = cam.view.Forward;
@@ -735,7 +734,7 @@ namespace Bacterio
             Vector3 moveVec = new Vector3(0, 0, 0);
 
             #region [3d]
-            int camDir = -1; ;
+            int camDir = -1;
             int headDir = -1; 
 
             Vector3 cameraForward = cam.view.Forward;
@@ -1290,7 +1289,7 @@ namespace Bacterio
                     effect.Projection = projection;
                     effect.EnableDefaultLighting();
                     effect.World = Matrix.Identity *
-                        Matrix.CreateRotationY((float)rot * (float)Math.PI / 2.0f) *
+                        Matrix.CreateRotationY(rot * (float)Math.PI / 2.0f) *
                         Matrix.CreateTranslation(pos);
                 }
                 mesh.Draw();

@@ -191,7 +191,7 @@ namespace Bacterio
             {
                 centerPosition += stageData.stageBlocks[i].position;
             }
-            centerPosition /= (float)(stageData.stageBlocks.Count);
+            centerPosition /= stageData.stageBlocks.Count;
 
             bacterioPlusCellCtrl 
                 = new BacterioPlusCellCtrl(graphics, content, camera, gameSetting, audioCtrl, stageData);
@@ -231,24 +231,15 @@ namespace Bacterio
             poseBlackBack = content.Load<Texture2D>("blackBack");
 
             List<SettingLine> ls = new List<SettingLine>();
-            SettingLine ln0 = new SettingLine("Move", new string[] { "Simple", "Stick + Trigger" });
-            ls.Add(ln0);
-            SettingLine ln1 = new SettingLine("Use Climb/Down Button", new string[] { "On", "Off" });
-            ls.Add(ln1);
-            SettingLine ln2 = new SettingLine("Camera Invert X", new string[] { "On", "Off" });
-            ls.Add(ln2);
-            SettingLine ln3 = new SettingLine("Camera Invert Y", new string[] { "On", "Off" });
-            ls.Add(ln3);
-            SettingLine ln4 = new SettingLine("Camera Control Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            ls.Add(ln4);
-            SettingLine ln5 = new SettingLine("Left Thumb Stick Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            ls.Add(ln5);
-            SettingLine ln6 = new SettingLine("Trigger Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            ls.Add(ln6);
-            SettingLine ln7 = new SettingLine("Music Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" });
-            ls.Add(ln7);
-            SettingLine ln8 = new SettingLine("Sound Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" });
-            ls.Add(ln8);
+            ls.Add(new SettingLine("Move", new string[] { "Simple", "Stick + Trigger" }));
+            ls.Add(new SettingLine("Use Climb/Down Button", new string[] { "On", "Off" }));
+            ls.Add(new SettingLine("Camera Invert X", new string[] { "On", "Off" }));
+            ls.Add(new SettingLine("Camera Invert Y", new string[] { "On", "Off" }));
+            ls.Add(new SettingLine("Camera Control Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            ls.Add(new SettingLine("Left Thumb Stick Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            ls.Add(new SettingLine("Trigger Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            ls.Add(new SettingLine("Music Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" }));
+            ls.Add(new SettingLine("Sound Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" }));
             settingBoxOption = new SettingBox(graphics, content, spFontHGKyo, spFontHGKyoBold,
                 new Vector2(graphics.PresentationParameters.BackBufferWidth * 0.1f, graphics.PresentationParameters.BackBufferHeight * 0.9f - 450f),
                 500, 500, 100, 50, true, content.Load<Texture2D>("cursor"));
@@ -287,8 +278,7 @@ namespace Bacterio
 
         public void AdaptOptionToGameSetting()
         {
-            int select0 = settingBoxOption.GetSelectIndex(0);
-            if (select0 == 0)
+            if (settingBoxOption.GetSelectIndex(0) == 0)
             {
                 gameSetting.moveSimple = true;
             }
@@ -297,8 +287,7 @@ namespace Bacterio
                 gameSetting.moveSimple = false;
             }
 
-            int select1 = settingBoxOption.GetSelectIndex(1);
-            if (select1 == 0)
+            if (settingBoxOption.GetSelectIndex(1) == 0)
             {
                 gameSetting.useClimbDownButton = true;
             }
@@ -307,8 +296,7 @@ namespace Bacterio
                 gameSetting.useClimbDownButton = false;
             }
 
-            int select2 = settingBoxOption.GetSelectIndex(2);
-            if (select2 == 0)
+            if (settingBoxOption.GetSelectIndex(2) == 0)
             {
                 gameSetting.reverseThumbStickRX = true;
             }
@@ -317,8 +305,7 @@ namespace Bacterio
                 gameSetting.reverseThumbStickRX = false;
             }
 
-            int select3 = settingBoxOption.GetSelectIndex(3);
-            if (select3 == 0)
+            if (settingBoxOption.GetSelectIndex(3) == 0)
             {
                 gameSetting.reverseThumbStickRY = true;
             }
@@ -327,20 +314,15 @@ namespace Bacterio
                 gameSetting.reverseThumbStickRY = false;
             }
 
-            int select4 = settingBoxOption.GetSelectIndex(4);
-            gameSetting.sensitivityRThumbStick = select4 + 1;
+            gameSetting.sensitivityRThumbStick = settingBoxOption.GetSelectIndex(4) + 1;
 
-            int select5 = settingBoxOption.GetSelectIndex(5);
-            gameSetting.sensitivityLThumbStick = select5 + 1;
+            gameSetting.sensitivityLThumbStick = settingBoxOption.GetSelectIndex(5) + 1;
 
-            int select6 = settingBoxOption.GetSelectIndex(6);
-            gameSetting.sensitivityTrigger = select6 + 1;
+            gameSetting.sensitivityTrigger = settingBoxOption.GetSelectIndex(6) + 1;
 
-            int select7 = settingBoxOption.GetSelectIndex(7);
-            gameSetting.bgmVolume = select7;
+            gameSetting.bgmVolume = settingBoxOption.GetSelectIndex(7);
 
-            int select8 = settingBoxOption.GetSelectIndex(8);
-            gameSetting.seVolume = select8;
+            gameSetting.seVolume = settingBoxOption.GetSelectIndex(8);
 
             audioCtrl.ChangeVolume(0.125f * gameSetting.seVolume, 0.125f * gameSetting.bgmVolume);
             typeWriterFXCtrl.ChangeVolume(0.125f * gameSetting.seVolume);
@@ -529,8 +511,7 @@ namespace Bacterio
                     if (optionFlag)
                     {
                         settingBoxOption.Update(padCtrl);
-                        int select0 = settingBoxOption.GetSelectIndex(0);
-                        if (select0 == 0)
+                        if (settingBoxOption.GetSelectIndex(0) == 0)
                         {
                             gameSetting.moveSimple = true;
                         }

@@ -315,8 +315,7 @@ namespace Bacterio{
 						
 							stream.Close();
 							stream.Dispose();
-						}catch(Exception e){
-							string s = "" + e;
+						}catch(Exception){
 							playerGameSetting = new PlayerGameSetting(true, false, false, false, 5, 5, 5, 3, 5);
 							XmlSerializer serializer = new XmlSerializer(typeof(PlayerGameSetting));
 							File.Delete(filenameptgs);
@@ -336,8 +335,7 @@ namespace Bacterio{
 					
 					container.Dispose();
 					deadFlag = false;completeLoad = true;
-				}catch(Exception e){
-					string s = "" + e;
+				}catch(Exception){
 					deadFlag = true;
 				}
 			}else {

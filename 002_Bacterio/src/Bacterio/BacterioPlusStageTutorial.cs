@@ -158,7 +158,6 @@ namespace Bacterio
                         tutorialStageNow = TutorialStage.upGoal;
 
                         stageState = StageState.play;
-                        Vector3 headPos = bacterioPlusCellCtrl.bacterioCells[0].position;
                         stageData = stageReader.ReadStage(tutorialStageXMLPath, "upGoal");
                     }
                 }
@@ -210,7 +209,6 @@ namespace Bacterio
                         tutorialStageNow = TutorialStage.downGoal;
 
                         stageState = StageState.play;
-                        Vector3 headPos = bacterioPlusCellCtrl.bacterioCells[0].position;
                         stageData = stageReader.ReadStage(tutorialStageXMLPath, "downGoal");
                     }
                 }
@@ -285,7 +283,6 @@ namespace Bacterio
                         tutorialStageNow = TutorialStage.put;
 
                         stageState = StageState.play;
-                        Vector3 headPos = bacterioPlusCellCtrl.bacterioCells[0].position;
                         stageData = stageReader.ReadStage(tutorialStageXMLPath, "put");
                     }
                 }

@@ -114,24 +114,15 @@ namespace Bacterio
             quitFlag = false;
 
             List<SettingLine> listSetting = new List<SettingLine>();
-            SettingLine setting1 = new SettingLine("Move", new string[] { "Simple", "Stick + Trigger" });
-            listSetting.Add(setting1);
-            SettingLine setting2 = new SettingLine("Use Climb/Down Button", new string[] { "On", "Off" });
-            listSetting.Add(setting2);
-            SettingLine setting3 = new SettingLine("Camera Invert X", new string[] { "On", "Off" });
-            listSetting.Add(setting3);
-            SettingLine setting4 = new SettingLine("Camera Invert Y", new string[] { "On", "Off" });
-            listSetting.Add(setting4);
-            SettingLine setting5 = new SettingLine("Camera Control Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            listSetting.Add(setting5);
-            SettingLine setting6 = new SettingLine("Left Thumb Stick Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            listSetting.Add(setting6);
-            SettingLine setting7 = new SettingLine("Trigger Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" });
-            listSetting.Add(setting7);
-            SettingLine setting8 = new SettingLine("Music Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" });
-            listSetting.Add(setting8);
-            SettingLine setting9 = new SettingLine("Sound Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" });
-            listSetting.Add(setting9);
+            listSetting.Add(new SettingLine("Move", new string[] { "Simple", "Stick + Trigger" }));
+            listSetting.Add(new SettingLine("Use Climb/Down Button", new string[] { "On", "Off" }));
+            listSetting.Add(new SettingLine("Camera Invert X", new string[] { "On", "Off" }));
+            listSetting.Add(new SettingLine("Camera Invert Y", new string[] { "On", "Off" }));
+            listSetting.Add(new SettingLine("Camera Control Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            listSetting.Add(new SettingLine("Left Thumb Stick Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            listSetting.Add(new SettingLine("Trigger Sensitivity", new string[] { "1", "2", "3", "4", "5", "6", "7", "8", "9" }));
+            listSetting.Add(new SettingLine("Music Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" }));
+            listSetting.Add(new SettingLine("Sound Volume", new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" }));
 
             settingBoxOption = new SettingBox(graphics, content, spFontHGKyo, spFontHGKyoBold, new Vector2(graphics.PresentationParameters.BackBufferWidth * 0.1f, graphics.PresentationParameters.BackBufferHeight * 0.9f - 450), 500, 500, 100, 50, true, content.Load<Texture2D>("cursor"));
             settingBoxOption.InitialSet(listSetting);

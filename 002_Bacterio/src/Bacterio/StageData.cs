@@ -726,12 +726,10 @@ namespace Bacterio
         {
             for (int i = 0; i < stageBlocks.Count; i++)
             {
-                int oldup = up;
                 if (stageBlocks[i].classify == Blocks.goal  || stageBlocks[i].classify == Blocks.goalFinal )
                 {
                     stageBlocks[i].position.Y += up;
                 }
-                up = oldup;
             }
         }
 

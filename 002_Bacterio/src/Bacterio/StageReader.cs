@@ -24,7 +24,7 @@ namespace Bacterio{
 		}
 
 		public StageData ReloadStage(){
-			return ReadStage(stagePath,stageID+"");
+			return ReadStage(stagePath,stageID);
 		}
 
 		public List<string> ReadStageName(string path){
@@ -37,9 +37,7 @@ namespace Bacterio{
 
 			List<string> nameList = new List<string>();
 			for(int i = 0;i < nodeList.Count;i++){
-				string str1 = nodeList[i].OuterXml;
-				string str2 = str1.Split('"')[1];
-				nameList.Add(str2);
+				nameList.Add(nodeList[i].OuterXml.Split('"')[1]);
 			}
 			return nameList;
 
@@ -126,30 +124,26 @@ namespace Bacterio{
 
 			//初期配置の箱数
 			try{
-				int str = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/initialBlockCount").InnerText);
-				stageData.gameSetting.initialBoxes = str;
+				stageData.gameSetting.initialBoxes = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/initialBlockCount").InnerText);
 			}catch{
 				stageData.gameSetting.initialBoxes = 0;
 			}
 
 			//最大落下数
 			try{
-				int str = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/maxFallHeight").InnerText);
-				stageData.gameSetting.maxFallHeight = str;
+				stageData.gameSetting.maxFallHeight = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/maxFallHeight").InnerText);
 			}catch{
 				stageData.gameSetting.maxFallHeight = 10;
 			}
 			//落下開始の高さ
 			try{
-				int str = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/startFallHeight").InnerText);
-				stageData.gameSetting.startFallHeight = str;
+				stageData.gameSetting.startFallHeight = Convert.ToInt32(root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/startFallHeight").InnerText);
 			}catch{
 				stageData.gameSetting.startFallHeight = 10;
 			}
 			//以下、ステージ名
 			try{
-				string str = root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/stageName").InnerText;
-				stageData.gameSetting.stageName = str;
+				stageData.gameSetting.stageName = root.SelectSingleNode("/stageData/stage[@ID='"+ID+"']/stageName").InnerText;
 			}catch{
 				stageData.gameSetting.stageName = "User Define 0";
 			}
