@@ -30,7 +30,7 @@ namespace Bacterio
 			stageElement.AppendChild(goalBlocksElement);
 			for (int i = 0; i < stageData.stageBlocks.Count; i++)
 			{
-				if (stageData.stageBlocks[i].classify == Blocks.stage || stageData.stageBlocks[i].classify == 0 || stageData.stageBlocks[i].classify == Blocks.stageFallDisable || stageData.stageBlocks[i].classify == Blocks.eatableStage || stageData.stageBlocks[i].classify == Blocks.eatableStageFallDisable)
+				if (stageData.stageBlocks[i].classify == Blocks.stage || stageData.stageBlocks[i].classify == Blocks.feed || stageData.stageBlocks[i].classify == Blocks.stageFallDisable || stageData.stageBlocks[i].classify == Blocks.eatableStage || stageData.stageBlocks[i].classify == Blocks.eatableStageFallDisable)
 				{
 					XmlElement stageBlockElement = xmldocument.CreateElement("stageBlock");
 					XmlElement stageBlockDataElement = xmldocument.CreateElement("pos");

@@ -674,7 +674,7 @@ namespace Bacterio
                     {
                         headDir = 1;
                     }
-                    else if (cosTheta <= -0.7071f)
+                    else if (cosTheta <= -lineB)
                     {
                         headDir = 3;
                     }else if (cos2Theta >= 0.0f)
@@ -797,11 +797,11 @@ namespace Bacterio
                     {
                         headDir = 1;
                     }
-                    else if (cosTheta < -0.7071f)
+                    else if (cosTheta < -lineB)
                     {
                         headDir = 3;
                     }
-                    else if (cos2Theta > 0.7071f)
+                    else if (cos2Theta > lineB)
                     {
                         headDir = 2;
                     }else{

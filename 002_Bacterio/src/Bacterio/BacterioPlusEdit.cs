@@ -77,10 +77,10 @@ namespace Bacterio
             difficult = (int)gs.difficultSelect;
 
             ID = String.Format("{0:D5}", IDNumber);
-            if (difficult == 0) ID = "E" + ID;
-            else if (difficult == 1) ID = "N" + ID;
-            else if (difficult == 2) ID = "H" + ID;
-            else if (difficult == 3) ID = "L" + ID;
+            if (difficult == (int)DifficultSelect.Easy) ID = "E" + ID;
+            else if (difficult == (int)DifficultSelect.Normal) ID = "N" + ID;
+            else if (difficult == (int)DifficultSelect.Hard) ID = "H" + ID;
+            else if (difficult == (int)DifficultSelect.Lunatic) ID = "L" + ID;
         }
         public void CalculateScore(int bLength, int frameCount, int tailDamage, bool skillUse)
         {

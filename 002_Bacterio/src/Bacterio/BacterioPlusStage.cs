@@ -120,17 +120,17 @@ namespace Bacterio
             camera = new Camera(graphics, viewPosition.RIGHT,15.0f);
 
             //ステージ読み込み
-            if (gameSetting.stageCategory == 0)
+            if (gameSetting.stageCategory == (int)StageCategorySelect.defaultStage)
             {
                 stageReader = new StageReader("Content/StageDataXML.xml", gameSetting.stageName);
                 stageData = stageReader.ReadStage("Content/StageDataXML.xml", gameSetting.stageName);
             }
-            else if (gameSetting.stageCategory == 1)
+            else if (gameSetting.stageCategory == (int)StageCategorySelect.UserStage)
             {
                 stageReader = new StageReader("Content/UserStageDataXML.xml", gameSetting.stageName);
                 stageData = stageReader.ReadStage("Content/UserStageDataXML.xml", gameSetting.stageName);
             }
-            else if (gameSetting.stageCategory == 2)
+            else if (gameSetting.stageCategory == (int)StageCategorySelect.NetStage)
             {
                 stageReader = new StageReader("Content/NetStageDataXML.xml", gameSetting.stageName);
                 stageData = stageReader.ReadStage("Content/NetStageDataXML.xml", gameSetting.stageName);
@@ -183,7 +183,7 @@ namespace Bacterio
             audioCtrl = ac;
             if (!simpleMode)
             {
-                audioCtrl.MusicPlay(4 + bgmNum);
+                audioCtrl.MusicPlay((int)Bgm.stage01 + bgmNum);
             }
 
             centerPosition = new Vector3(0, 0, 0);
@@ -898,7 +898,7 @@ namespace Bacterio
                         new Vector2(graphics.PresentationParameters.BackBufferWidth / 2, (graphics.PresentationParameters.BackBufferHeight / 2)
                             + 50), true, true);
                     showScoreCount = 0;
-                    audioCtrl.MusicPlay(1);
+                    audioCtrl.MusicPlay((int)Bgm.deadEnd);
                 }
             }
             #endregion
@@ -1080,7 +1080,7 @@ namespace Bacterio
             if (!simpleMode)
             {
                 bgmNum = (playerStatus.stageNow + playerStatus.difficult + Convert.ToInt32(playerStatus.ID.Substring(1)))%4;
-                audioCtrl.MusicPlay(4+bgmNum);
+                audioCtrl.MusicPlay((int)Bgm.stage01 + bgmNum);
             }
         }
 
