@@ -228,29 +228,29 @@ namespace GardeTor
       GamePadState gp3 = GamePad.GetState(PlayerIndex.Three);
       GamePadState gp4 = GamePad.GetState(PlayerIndex.Four);
 
-      int padSelecter = 0;
+      int padSelector = 0;
 
       if (CheckState(gp1))
       {
-        padSelecter = 1;
+        padSelector = 1;
         playerIndex = PlayerIndex.One;
       }
       else if (CheckState(gp2))
       {
-        padSelecter = 2;
+        padSelector = 2;
         playerIndex = PlayerIndex.Two;
       }
       else if (CheckState(gp3))
       {
-        padSelecter = 3;
+        padSelector = 3;
         playerIndex = PlayerIndex.Three;
       }
       else if (CheckState(gp4))
       {
-        padSelecter = 4;
+        padSelector = 4;
         playerIndex = PlayerIndex.Four;
       }
-      if (padSelecter == 0)
+      if (padSelector == 0)
       {
         return false;
       }

@@ -618,8 +618,8 @@ namespace Bacterio
             Vector3 cameraForward = cam.view.Forward;
             cameraForward.X = -cameraForward.X;
 
-            int cameraRoop = 0;
-            while (cameraRoop == 0)
+            int cameraLoop = 0;
+            while (cameraLoop == 0)
             {
                 if (Math.Abs(cameraForward.X) > Math.Abs(cameraForward.Z))
                 {
@@ -740,8 +740,8 @@ namespace Bacterio
             Vector3 cameraForward = cam.view.Forward;
             cameraForward.X = -cameraForward.X;
 
-            int cameraRoop = 0;
-            while (cameraRoop == 0)
+            int cameraLoop = 0;
+            while (cameraLoop == 0)
             {
                 if (Math.Abs(cameraForward.X) > Math.Abs(cameraForward.Z))
                 {
